@@ -15,7 +15,7 @@ namespace Galleza.Ecr.Bridge
             {
                 _internalString = unsafeString.Substring(0, safeLen);
             }
-            else if(unsafeString.Length < safeLen)
+            else if(unsafeString.Length <= safeLen)
             {
                 _internalString = unsafeString.PadLeft(safeLen , _padchar);
             }

@@ -28,7 +28,7 @@ namespace Galleza.Ecr.Bridge
             using (TcpClient client = new TcpClient())
             {
 
-                if(client.ConnectAsync(PrjSettings.PosIp, port).Wait(3000))
+                if(client.ConnectAsync(host, port).Wait(3000))
                 {
 
                     NetworkStream stream = client.GetStream();
