@@ -51,7 +51,7 @@ namespace Galleza.Ecr.Bridge.Tests
         }
 
         [Fact]
-        public void CancelDeclinesTheRunningSale()
+        public async Task CancelDeclinesTheRunningSale()
         {
             using (new Terminal())
             {
@@ -60,14 +60,14 @@ namespace Galleza.Ecr.Bridge.Tests
                 for (int i = 0; i < 50 && code == Constants.PosResponseCode.Event_not_handled && !sale.IsCompleted; i++, Thread.Sleep(50))
                     code = VirtualPos.CancelTransaction();
                 Assert.Equal(Constants.PosResponseCode.Success, code);
-                Assert.Equal("33", sale.Result.status);
+                Assert.Equal("33", (await sale).status);
                 Assert.Equal(Constants.PosResponseCode.Event_not_handled, VirtualPos.CancelTransaction());
             }
             Assert.Equal(Constants.PosResponseCode.Internalerror, VirtualPos.CancelTransaction());
         }
 
         [Fact]
-        public void TcpCommSendReachesTheHostItIsGiven()
+        public async Task TcpCommSendReachesTheHostItIsGiven()
         {
             var listener = new TcpListener(IPAddress.Parse("127.0.0.2"), 0);
             listener.Start();
@@ -78,7 +78,7 @@ namespace Galleza.Ecr.Bridge.Tests
                 client.GetStream().Write(buffer, 0, client.GetStream().Read(buffer));
             });
             Assert.Equal("ECR0101Q/01", TcpComm.Send("ECR0101Q/01", "127.0.0.2", ((IPEndPoint)listener.LocalEndpoint).Port));
-            echo.Wait();
+            await echo;
             listener.Stop();
         }
     }
