@@ -72,8 +72,7 @@ class Server(socketserver.ThreadingTCPServer):
 
 
 if __name__ == "__main__":
-    servers = [Server(("127.0.0.1", POS_PORT), Pos), Server(("127.0.0.1", EVENT_PORT), Event)]
-    for server in servers[1:]:
-        threading.Thread(target=server.serve_forever, daemon=True).start()
+    pos, events = Server(("127.0.0.1", POS_PORT), Pos), Server(("127.0.0.1", EVENT_PORT), Event)
+    threading.Thread(target=events.serve_forever, daemon=True).start()
     print(f"pos_terminal listening on 127.0.0.1:{POS_PORT} (pos) and :{EVENT_PORT} (events)", flush=True)
-    servers[0].serve_forever()
+    pos.serve_forever()
