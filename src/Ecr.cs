@@ -48,7 +48,7 @@ namespace Galleza.Ecr.Bridge
             {
                 _iSaleResponse.status = $"{(ushort)Constants.PosStatusCode.PosBusy}";
             }
-            Log.Logger.Info($"RESPONSE->{_iSaleResponse.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{prop.GetValue(_iSaleResponse)}|")}");
+            Log.Logger.Info($"RESPONSE->{_iSaleResponse.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{(prop.Name == nameof(_iSaleResponse.PAN) ? _iSaleResponse.PAN?[^Math.Min(4, _iSaleResponse.PAN.Length)..].PadLeft(_iSaleResponse.PAN.Length, '*') : prop.GetValue(_iSaleResponse))}|")}");
             return _iSaleResponse;
 
         }

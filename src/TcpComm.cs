@@ -38,12 +38,13 @@ namespace Galleza.Ecr.Bridge
                         if (stream.CanRead)
                         {
                             byte[] lenByte = new byte[2];
-                            stream.Read(lenByte, 0, 2);
+                            stream.ReadExactly(lenByte, 0, 2);
 
                             //Parse message lenght
                             int dataLen = GetInt(lenByte, 0, 2);
                             //Read message string
-                            stream.Read(_receive_banner, 0, dataLen);
+                            if (dataLen > _recBufferSize) _receive_banner = new byte[dataLen];
+                            stream.ReadExactly(_receive_banner, 0, dataLen);
 
                             var responseText = Encoding.ASCII.GetString(_receive_banner, 0, dataLen);
                      

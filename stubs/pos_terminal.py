@@ -41,7 +41,7 @@ def sell(session_no, amount):
         running_sale = None
     stan = next(stans)
     now = datetime.datetime.now()
-    return [session_no, "33" if declined else "0", "000000", "VISA", amount, amount, "476173******0010", "01",
+    return [session_no, "33" if declined else "0", "000000", "VISA", amount, amount, "4761739001010010", "01",
             "000001", f"{stan:06d}", f"{now:%y%j}{stan:07d}", f"{stan % 1000000:06d}", "12345678", f"{now:%Y%m%d%H%M%S}"]
 
 

@@ -16,7 +16,7 @@ namespace Galleza.Ecr.Bridge.Example
             switch (args.Length > 0 ? args[0] : "")
             {
                 case "sale" when args.Length == 2:
-                    var amount = new Amount(decimal.Parse(args[1], CultureInfo.InvariantCulture));
+                    var amount = new Amount(decimal.TryParse(args[1], NumberStyles.Number, CultureInfo.InvariantCulture, out var value) ? value : 0);
                     if (amount.InValid)
                     {
                         Console.WriteLine($"Invalid amount: {args[1]}, no sale sent");

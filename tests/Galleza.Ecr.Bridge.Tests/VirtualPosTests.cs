@@ -1,7 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -36,7 +39,11 @@ namespace Galleza.Ecr.Bridge.Tests
             {
                 var response = VirtualPos.PayTicket(request);
                 Assert.Equal(("0", request.sessionNo, "1250", "1250"), (response.status, response.sessionNo, response.amount, response.amountFinal));
+                var logged = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "net_BridgeLog.txt")).Last(line => line.Contains("RESPONSE->"));
+                Assert.Contains("|PAN:************0010|", logged);
+                Assert.DoesNotContain(response.PAN, logged);
             }
+            Assert.Equal(1, Example.Program.Main(new[] { "sale", "abc" }));
             Assert.Equal("302", VirtualPos.PayTicket(new PosDto.SaleRequest(new Amount(1), "1", "7")).status);
         }
 
@@ -79,6 +86,28 @@ namespace Galleza.Ecr.Bridge.Tests
             });
             Assert.Equal("ECR0101Q/01", TcpComm.Send("ECR0101Q/01", "127.0.0.2", ((IPEndPoint)listener.LocalEndpoint).Port));
             await echo;
+            listener.Stop();
+        }
+
+        [Fact]
+        public async Task TcpCommReadsALongReplyThatComesInPieces()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var reply = "ECR0101R/" + new string('0', 191);
+            var terminal = Task.Run(() =>
+            {
+                using var client = listener.AcceptTcpClient();
+                client.GetStream().ReadExactly(new byte[13]);
+                var data = new byte[] { 0, 200 }.Concat(Encoding.ASCII.GetBytes(reply)).ToArray();
+                foreach (var piece in new[] { data[..1], data[1..100], data[100..] })
+                {
+                    client.GetStream().Write(piece);
+                    Thread.Sleep(100);
+                }
+            });
+            Assert.Equal(reply, TcpComm.Send("ECR0101Q/01", "127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
+            await terminal;
             listener.Stop();
         }
     }
