@@ -17,77 +17,77 @@ namespace Galleza.Ecr.Bridge
         public PosDto.SaleResponse PosSale(PosDto.SaleRequest saleRequest)
         {
             Log.Logger.Info($"REQUEST->{saleRequest.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{prop.GetValue(saleRequest)}|")}");
-            PosDto.SaleResponse _iSaleResponse = new PosDto.SaleResponse();
+            PosDto.SaleResponse saleResponse = new PosDto.SaleResponse();
 
-            nint pvStruct = Marshal.AllocHGlobal(Marshal.SizeOf(saleRequest.GetType()));
-            nint sRes = Marshal.AllocHGlobal(Marshal.SizeOf(_iSaleResponse.GetType()));
+            nint requestPtr = Marshal.AllocHGlobal(Marshal.SizeOf(saleRequest.GetType()));
+            nint responsePtr = Marshal.AllocHGlobal(Marshal.SizeOf(saleResponse.GetType()));
 
             if (!_terminalBusy)
             {
                 try
                 {
-                    Marshal.StructureToPtr(saleRequest, pvStruct, false);
-                    Marshal.StructureToPtr(_iSaleResponse, sRes, false);
+                    Marshal.StructureToPtr(saleRequest, requestPtr, false);
+                    Marshal.StructureToPtr(saleResponse, responsePtr, false);
 
                     _terminalBusy = true;
-                    if (EcrMethods._Sale(pvStruct, sRes))
+                    if (EcrMethods._Sale(requestPtr, responsePtr))
                     {
-                        _iSaleResponse = (PosDto.SaleResponse)Marshal.PtrToStructure(sRes, _iSaleResponse.GetType());
+                        saleResponse = (PosDto.SaleResponse)Marshal.PtrToStructure(responsePtr, saleResponse.GetType());
                     }
                     else
-                        _iSaleResponse.status = $"{(ushort)Constants.PosStatusCode.UnableToConnect}";
+                        saleResponse.status = $"{(ushort)Constants.PosStatusCode.UnableToConnect}";
                 }
                 finally
                 {
                     _terminalBusy = false;
-                    Marshal.FreeHGlobal(pvStruct);
-                    Marshal.FreeHGlobal(sRes);
+                    Marshal.FreeHGlobal(requestPtr);
+                    Marshal.FreeHGlobal(responsePtr);
                 }
             }
             else
             {
-                _iSaleResponse.status = $"{(ushort)Constants.PosStatusCode.PosBusy}";
+                saleResponse.status = $"{(ushort)Constants.PosStatusCode.PosBusy}";
             }
-            Log.Logger.Info($"RESPONSE->{_iSaleResponse.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{(prop.Name == nameof(_iSaleResponse.PAN) ? _iSaleResponse.PAN?[^Math.Min(4, _iSaleResponse.PAN.Length)..].PadLeft(_iSaleResponse.PAN.Length, '*') : prop.GetValue(_iSaleResponse))}|")}");
-            return _iSaleResponse;
+            Log.Logger.Info($"RESPONSE->{saleResponse.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{(prop.Name == nameof(saleResponse.PAN) ? saleResponse.PAN?[^Math.Min(4, saleResponse.PAN.Length)..].PadLeft(saleResponse.PAN.Length, '*') : prop.GetValue(saleResponse))}|")}");
+            return saleResponse;
 
         }
 
         public PosDto.EchoResponse PosEcho(PosDto.EchoRequest echoRequest)
         {
             Log.Logger.Info($"REQUEST->{echoRequest.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{prop.GetValue(echoRequest)}|")}");
-            PosDto.EchoResponse _iEchoResponse = new PosDto.EchoResponse();
+            PosDto.EchoResponse echoResponse = new PosDto.EchoResponse();
 
-            nint pvStruct = Marshal.AllocHGlobal(Marshal.SizeOf(echoRequest.GetType()));
-            nint sRes = Marshal.AllocHGlobal(Marshal.SizeOf(_iEchoResponse.GetType()));
+            nint requestPtr = Marshal.AllocHGlobal(Marshal.SizeOf(echoRequest.GetType()));
+            nint responsePtr = Marshal.AllocHGlobal(Marshal.SizeOf(echoResponse.GetType()));
             if (!_terminalBusy)
             {
                 try
                 {
 
-                    Marshal.StructureToPtr(echoRequest, pvStruct, false);
-                    Marshal.StructureToPtr(_iEchoResponse, sRes, false);
+                    Marshal.StructureToPtr(echoRequest, requestPtr, false);
+                    Marshal.StructureToPtr(echoResponse, responsePtr, false);
 
-                    if (EcrMethods._Echo(pvStruct, sRes))
+                    if (EcrMethods._Echo(requestPtr, responsePtr))
                     {
-                        _iEchoResponse = (PosDto.EchoResponse)Marshal.PtrToStructure(sRes, _iEchoResponse.GetType());
+                        echoResponse = (PosDto.EchoResponse)Marshal.PtrToStructure(responsePtr, echoResponse.GetType());
                     }
                     else
-                        _iEchoResponse.status = $"{(ushort)Constants.PosStatusCode.UnableToConnect}";
+                        echoResponse.status = $"{(ushort)Constants.PosStatusCode.UnableToConnect}";
                 }
                 finally
                 {
                     _terminalBusy = false;
-                    Marshal.FreeHGlobal(pvStruct);
-                    Marshal.FreeHGlobal(sRes);
+                    Marshal.FreeHGlobal(requestPtr);
+                    Marshal.FreeHGlobal(responsePtr);
                 }
             }
             else
             {
-                _iEchoResponse.status = $"{(ushort)Constants.PosStatusCode.PosBusy}";
+                echoResponse.status = $"{(ushort)Constants.PosStatusCode.PosBusy}";
             }
-            Log.Logger.Info($"RESPONSE->{_iEchoResponse.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{prop.GetValue(_iEchoResponse)}|")}");
-            return _iEchoResponse;
+            Log.Logger.Info($"RESPONSE->{echoResponse.GetType().GetFields().Aggregate("", (current, prop) => current + $"{prop.Name}:{prop.GetValue(echoResponse)}|")}");
+            return echoResponse;
 
         }
 
