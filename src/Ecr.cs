@@ -103,7 +103,7 @@ namespace Galleza.Ecr.Bridge
                     if (parts.Length > 1)
                     {
                         Int16 responseCode = Convert.ToInt16(parts[1]);
-                        return (Constants.PosResponseCode)Enum.Parse(typeof(Constants.PosResponseCode), responseCode.ToString());
+                        return (Constants.PosResponseCode)responseCode;
                     }
                     return Constants.PosResponseCode.Internalerror;
                 }                   
