@@ -12,7 +12,7 @@ namespace Galleza.Ecr.Bridge
         {
             var data = Encoding.ASCII.GetBytes(message);
             byte[] dataToSend = null;
-            byte[] _receive_banner = new byte[_recBufferSize];
+            byte[] receiveBuffer = new byte[_recBufferSize];
 
             if (includeLenPerfix)
             {
@@ -43,10 +43,10 @@ namespace Galleza.Ecr.Bridge
                             //Parse message lenght
                             int dataLen = GetInt(lenByte, 0, 2);
                             //Read message string
-                            if (dataLen > _recBufferSize) _receive_banner = new byte[dataLen];
-                            stream.ReadExactly(_receive_banner, 0, dataLen);
+                            if (dataLen > _recBufferSize) receiveBuffer = new byte[dataLen];
+                            stream.ReadExactly(receiveBuffer, 0, dataLen);
 
-                            var responseText = Encoding.ASCII.GetString(_receive_banner, 0, dataLen);
+                            var responseText = Encoding.ASCII.GetString(receiveBuffer, 0, dataLen);
                      
                             return responseText;
                         }
