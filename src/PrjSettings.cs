@@ -30,10 +30,7 @@ namespace Galleza.Ecr.Bridge
             }
             set
             {
-                string key = "SessionNo";
-                string newValue = value.ToString();
-
-                config.AppSettings.Settings[key].Value = newValue;
+                config.AppSettings.Settings["SessionNo"].Value = value.ToString();
                 config.Save(ConfigurationSaveMode.Modified);
                 ConfigurationManager.RefreshSection("appSettings");
             }
