@@ -1,5 +1,3 @@
-using System.Linq;
-
 namespace Galleza.Ecr.Bridge
 {
     public static class Constants
