@@ -103,7 +103,7 @@ namespace Galleza.Ecr.Bridge
         }
 
         /// <summary>
-        /// Struct that contains the EchpResponse
+        /// Struct that contains the EchoResponse
         /// </summary>
         public struct EchoResponse
         {
